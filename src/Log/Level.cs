@@ -1,0 +1,11 @@
+namespace Log
+{
+    /// <summary>
+    /// Log entry level.
+    /// </summary>
+    public enum Level
+    {
+        Info,
+        Warning,
+    }
+}

@@ -13,7 +13,7 @@ namespace ParameterServer.Tests
     {
         public ServerTests()
         {
-            File.WriteAllText(mPfwFile, "<ParameterFramework/>");
+            File.WriteAllText(mPfwFile, "<ParameterFrameworkConfiguration/>");
         }
 
         public void Dispose()

@@ -148,9 +148,9 @@ namespace ParameterServer
             case Config.LogType.ServerAndPfw:
 
                 // filter PFW warnings
-                bool any = config.RequiredLogType == Config.LogType.ServerAndPfwWarnings;
+                bool warningsOnly = config.RequiredLogType == Config.LogType.ServerAndPfwWarnings;
 
-                return new PfwLogger(mLogger, any);
+                return new PfwLogger(mLogger, warningsOnly);
 
             default:
                 throw new ServerException("Unknown LogType: " + config.RequiredLogType);

@@ -68,7 +68,7 @@ namespace ParameterServer
             }
         }
 
-        // Adapter between Log.ILogger and PfwXmlWrapperLogger
+        // Adapter between Log.ILogger and PfwXmlWrapper.PfwXmlWrapper.ILogger
 
         class PfwXmlWrapperLogger : PfwXmlWrapper.PfwXmlWrapper.ILogger
         {
